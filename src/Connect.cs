@@ -156,6 +156,26 @@ namespace PyramidCRMConnect
             }
             return Krut.IsLoggedIn;
         }
+
+        /// <summary>
+        /// Word och Excel startar Pyramid först när det behövs.
+        /// </summary>
+        internal bool MakeSureIsStartedAndLoggedIn()
+        {
+            if (Krut == null)
+            {
+                string pyramidFolder = PyramidFolder;
+                if (!System.IO.Directory.Exists(pyramidFolder))
+                {
+                    MessageBox.Show("Pyramidmappen (" + pyramidFolder + ") kan inte hittas.\n\nStart av Pyramid CRM Connect avbryts.", "Pyramid CRM Connect");
+                    return false;
+                }
+
+                Krut = new Pyramid.CRMKrut(pyramidFolder);
+            }
+
+            return MakeSureIsLoggedIn();
+        }
         #endregion
 
         #region Office.IRibbonExtensibility

@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using AOutlook = Microsoft.Office.Interop.Outlook;
-using Office = Microsoft.Office.Core;
-using Microsoft.Office.Interop.Outlook;
-using Microsoft.Office.Interop.Office;
+using Outlook9;
+using Office9;
 
 using Pyramid;
 using MAPI;
+using Message = MAPI.Message;
 
 namespace PyramidCRMConnect
 {
@@ -16,6 +15,37 @@ namespace PyramidCRMConnect
 	{
 		Explorer explorer;
 		CommandBarButton pyramidButton;
+
+		internal ExplorerCommandBar(Explorer explorer, OutlookAddin outlookAddin)
+			: base(outlookAddin)
+		{
+			this.explorer = explorer;
+			((ExplorerEvents_Event)explorer).Activate += BuildNow;
+		}
+
+		/// <summary>
+		/// Bygger Pyramids verktygsrad, eller meny, i utforskaren; annars byggs den när utforskaren först aktiveras.
+		/// </summary>
+		internal void BuildNow()
+		{
+			((ExplorerEvents_Event)explorer).Activate -= BuildNow;
+
+			CommandBarControls controls = CreateOwnBar(explorer.CommandBars, new UserSettings().ShowMenuInstead);
+			AddButton(controls, Text("Logga in", "Log in"), LoginHandler);
+			AddButton(controls, Text("Logga ut", "Log out"), LogoutHandler);
+			AddButton(controls, Text("Kopiera till Pyramid", "Copy to Pyramid"), CopyToPyramidHandler);
+			AddButton(controls, Text("Ny aktivitet", "New activity"), NewActivityHandler);
+			AddButton(controls, Text("Kalender", "Calendar"), CalenderHandler);
+			AddButton(controls, Text("Sök kontakt", "Search contact"), SearchContactHandler);
+			AddButton(controls, Text("Kontaktcentral", "Contact central"), ContactCentralHandler);
+			AddButton(controls, Text("Personalcentral", "Staff central"), StaffCentralHandler);
+			AddButton(controls, Text("Kundcentral", "Customer central"), CustomerCentralHandler);
+			AddButton(controls, Text("Leverantörscentral", "Supplier central"), SupplierCentralHandler);
+			AddButton(controls, "SMS", SendSMSHandler);
+			AddButton(controls, Text("Ny kontakt", "New contact"), NewContactHandler);
+			AddButton(controls, Text("Aktivitetsstudio", "Activity studio"), ActivityStudioHandler);
+			AddButton(controls, Text("Mappstudio", "Folder studio"), FolderStudioHandler);
+		}
 
 		IntPtr WindowHandle
 		{

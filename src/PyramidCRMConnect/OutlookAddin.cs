@@ -5,13 +5,9 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
-using AOutlook = Microsoft.Office.Interop.Outlook;
-using Outlook9 = Microsoft.Office.Interop.Outlook;
-using Office = Microsoft.Office.Core;
-using Office9 = Microsoft.Office.Interop.Office;
-
 using Pyramid;
 using MAPI;
+using Message = MAPI.Message;
 
 namespace PyramidCRMConnect
 {
@@ -51,6 +47,35 @@ namespace PyramidCRMConnect
 		public OutlookAddin(Connect connect)
 		{
 			this.connect = connect;
+		}
+
+		public void OnConnection(object application)
+		{
+			OutlookApplication = (Outlook9.Application)application;
+			OutlookVersionString = OutlookApplication.Version;
+			IsTrusted = CheckIfTrusted();
+
+			explorers = OutlookApplication.Explorers;
+			explorers.NewExplorer += NewExplorer;
+			inspectors = OutlookApplication.Inspectors;
+			inspectors.NewInspector += NewInspector;
+			((Outlook9.ApplicationEvents_Event)OutlookApplication).OptionsPagesAdd += AddPropertyPage;
+			((Outlook9.ApplicationEvents_Event)OutlookApplication).Quit += QuitCallback;
+
+			sentItemCatcher = new SentItemCatcher(this, OutlookApplication.Session.GetDefaultFolder(Outlook9.OlDefaultFolders.olFolderSentMail));
+
+			// Utforskaren som redan är öppen.
+			if (OutlookApplication.ActiveExplorer() != null)
+				NewExplorer(OutlookApplication.ActiveExplorer());
+		}
+
+		public void OnDisconnection()
+		{
+			explorers.NewExplorer -= NewExplorer;
+			inspectors.NewInspector -= NewInspector;
+			((Outlook9.ApplicationEvents_Event)OutlookApplication).OptionsPagesAdd -= AddPropertyPage;
+			((Outlook9.ApplicationEvents_Event)OutlookApplication).Quit -= QuitCallback;
+			sentItemCatcher.Unhook();
 		}
 
 		public void QuitCallback()

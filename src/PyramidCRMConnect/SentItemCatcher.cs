@@ -14,6 +14,18 @@ namespace PyramidCRMConnect
 
         IntPtr parentWindow;
 
+        internal SentItemCatcher(OutlookAddin outlookAddin, Outlook9.MAPIFolder sentMailFolder)
+        {
+            this.outlookAddin = outlookAddin;
+            sentMailFolderItems = sentMailFolder.Items;
+            sentMailFolderItems.ItemAdd += SentItemAdd;
+        }
+
+        internal void Unhook()
+        {
+            sentMailFolderItems.ItemAdd -= SentItemAdd;
+        }
+
         internal void Activate(IntPtr parentWindow, string subject, bool deleteAfterSubmit)
         {
             this.parentWindow = parentWindow;

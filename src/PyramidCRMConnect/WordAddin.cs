@@ -34,19 +34,7 @@ namespace PyramidCRMConnect
         {
             try
             {
-                if (connect.Krut == null)
-                {
-                    string pyramidFolder = connect.PyramidFolder;
-                    if (!Directory.Exists(pyramidFolder))
-                    {
-                        MessageBox.Show("Pyramidmappen (" + pyramidFolder + ") kan inte hittas.\n\nStart av Pyramid CRM Connect avbryts.", "Pyramid CRM Connect");
-                        return;
-                    }
-
-                    connect.Krut = new Pyramid.CRMKrut(pyramidFolder);
-                }
-
-                if (connect.MakeSureIsLoggedIn())
+                if (connect.MakeSureIsStartedAndLoggedIn())
                 {
                     Word.Document document = wordApplication.ActiveDocument;
                     if (!document.Saved || document.Path == "")
@@ -77,24 +65,8 @@ namespace PyramidCRMConnect
                 Word.Range range = selection.Range;
                 Word.FormFields formFields = document.FormFields;
 
-                string language = new UserSettings().Language;
-                string ribbonXml = (language == "sv") ? Resources.WordOrExcel : Resources.WordOrExcel_en;
-
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(ribbonXml);
-                XmlNamespaceManager namespaceManager = new XmlNamespaceManager(doc.NameTable);
-                namespaceManager.AddNamespace("ui", doc.DocumentElement.NamespaceURI);
-
-                XmlElement itemNode = (XmlElement)doc.SelectSingleNode(
-                    "/ui:customUI/ui:ribbon/ui:tabs/ui:tab[@id='PyramidTab']/ui:group[@id='InsertStandardField']/" +
-                    "ui:gallery[@id='" + control.Id + "']/" +
-                    "ui:item[@id='" + selectedId + "']", namespaceManager);
-
-                XmlElement galleryNode = (XmlElement)doc.SelectSingleNode(
-                    "/ui:customUI/ui:ribbon/ui:tabs/ui:tab[@id='PyramidTab']/ui:group[@id='InsertStandardField']/" +
-                    "ui:gallery[@id='" + control.Id + "']", namespaceManager);
-
-                string newid = itemNode.Attributes["id"].Value;
+                string text;
+                string newid = StandardField(control.Id, selectedId, out text);
 
                 int newnum = 0;
                 for (int i = 1; i <= formFields.Count; i++)
@@ -104,12 +76,38 @@ namespace PyramidCRMConnect
 
                 Word.FormField formField = document.FormFields.Add(range, Word.WdFieldType.wdFieldFormTextInput);
                 formField.Name = (newnum == 0) ? newid : newid + "_" + newnum;
-                formField.Result = itemNode.Attributes["label"].Value + "(" + galleryNode.Attributes["label"].Value + ")";
+                formField.Result = text;
             }
             catch (Exception ex)
             {
                 ExceptionBox.Show(ex);
             }
+        }
+
+        /// <summary>
+        /// Letar upp standardfältet i ribbonen WordOrExcel. Ger fältets id och dess text "fält(galleri)".
+        /// </summary>
+        internal static string StandardField(string galleryId, string itemId, out string text)
+        {
+            string language = new UserSettings().Language;
+            string ribbonXml = (language == "sv") ? Resources.WordOrExcel : Resources.WordOrExcel_en;
+
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(ribbonXml);
+            XmlNamespaceManager namespaceManager = new XmlNamespaceManager(doc.NameTable);
+            namespaceManager.AddNamespace("ui", doc.DocumentElement.NamespaceURI);
+
+            XmlElement itemNode = (XmlElement)doc.SelectSingleNode(
+                "/ui:customUI/ui:ribbon/ui:tabs/ui:tab[@id='PyramidTab']/ui:group[@id='InsertStandardField']/" +
+                "ui:gallery[@id='" + galleryId + "']/" +
+                "ui:item[@id='" + itemId + "']", namespaceManager);
+
+            XmlElement galleryNode = (XmlElement)doc.SelectSingleNode(
+                "/ui:customUI/ui:ribbon/ui:tabs/ui:tab[@id='PyramidTab']/ui:group[@id='InsertStandardField']/" +
+                "ui:gallery[@id='" + galleryId + "']", namespaceManager);
+
+            text = itemNode.Attributes["label"].Value + "(" + galleryNode.Attributes["label"].Value + ")";
+            return itemNode.Attributes["id"].Value;
         }
     }
 }

@@ -120,6 +120,19 @@ namespace MAPI
         void Stat();
     }
 
+    [Guid("00000002-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport]
+    internal interface IMalloc
+    {
+        void Alloc();
+        void Realloc();
+        void Free();
+        void GetSize();
+        void DidAlloc();
+        void HeapMinimize();
+    }
+
     [Guid("00020307-0000-0000-C000-000000000046")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [ComImport]

@@ -12,6 +12,7 @@ namespace PyramidCRMConnect
 
 		internal CopyToPyramidCommandBar( Inspector inspector, OutlookAddin outlookAddin ) : base( inspector, outlookAddin )
 		{
+			AddButton( controls, Text( "Kopiera till Pyramid", "Copy to Pyramid" ), CopyToPyramidHandler );
 		}
 
 		private void CopyToPyramidHandler( CommandBarButton button, ref bool cancelDefault )

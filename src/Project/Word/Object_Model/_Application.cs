@@ -135,7 +135,36 @@ namespace Word
             FormField Item([MarshalAs(UnmanagedType.Struct)] object index);
 
          [DispId(101)]
-        FormField Add(Range range, int type);
+        FormField Add(Range range, WdFieldType type);
+    }
+
+    // -------------------------------------------------------------------------
+    // Range
+    // -------------------------------------------------------------------------
+    /// <summary>
+    /// Represents a contiguous area in a document.
+    /// </summary>
+    [ComImport]
+    [Guid("0002095E-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    internal interface Range
+    {
+    }
+
+    /// <summary>
+    /// Field types (only the form text field is used).
+    /// </summary>
+    internal enum WdFieldType
+    {
+        wdFieldFormTextInput = 70
+    }
+
+    /// <summary>
+    /// Built-in dialog numbers (only Save As is used).
+    /// </summary>
+    internal static class constants
+    {
+        public const int wdDialogFileSaveAs = 84;
     }
 
     // -------------------------------------------------------------------------
