@@ -4,6 +4,7 @@
  *
  * Gör Pyramids del enkelt och synligt, utan dialoger:
  * - varje anrop blir en rad i krut32.log i Pyramidmappen: Funktion(arg | arg | ...);
+ * - KRUTUnhandledExceptionFilter skriver bara sitt anrop, med pekaren, och returnerar 0;
  * - PickContactEmail, PickCustomerEmail och PickStaffEmail svarar ur register.txt i Pyramidmappen,
  *   rader "contact|customer|staff e-postadress [namn]": adresserna av frågat slag, ';'-skilda;
  * - GetEmailDefaultPath ger mappen Mailarkiv i Pyramidmappen, eller "none" när den saknas.
@@ -52,6 +53,15 @@ int KRUTLogin(int remember_password, int hide_login, const char *language)
 void KRUTLogout(void)
 {
 	log_call("Logout", NULL, 0, NULL);
+}
+
+/* Skriver bara sitt anrop; returnerar EXCEPTION_CONTINUE_SEARCH (0). */
+int KRUTUnhandledExceptionFilter(void *exception_info)
+{
+	char pointer[32];
+	snprintf(pointer, sizeof pointer, "%p", exception_info);
+	log_call("UnhandledExceptionFilter", pointer, 0, NULL);
+	return 0;
 }
 
 /* E-postadresserna av slaget kind ur register.txt, ';'-skilda. */
