@@ -472,7 +472,7 @@ namespace PyramidCRMConnect
                     return;
                 }
 
-                if (fieldNameString.StartsWith("D") || fieldNameString.StartsWith("#")) fieldNameString = fieldNameString.Substring(1);
+                if (fieldNameString.Length > 1 && (fieldNameString.StartsWith("D") || fieldNameString.StartsWith("#"))) fieldNameString = fieldNameString.Substring(1);
 
                 foreach (char c in fieldNameString)
                     if (!Char.IsDigit(c))

@@ -103,7 +103,8 @@ namespace PyramidCRMConnect
         {
             try
             {
-                new ExceptionBox(ex).ShowDialog();
+                using (ExceptionBox box = new ExceptionBox(ex))
+                    box.ShowDialog();
             }
 
             catch (Exception e)
@@ -116,7 +117,8 @@ namespace PyramidCRMConnect
         {
             try
             {
-                new ExceptionBox(ex, outlookVersionString).ShowDialog();
+                using (ExceptionBox box = new ExceptionBox(ex, outlookVersionString))
+                    box.ShowDialog();
             }
 
             catch (Exception e)

@@ -62,18 +62,37 @@ namespace MAPI
 			{
 				var result = new List<EmailAddress>();
 
+				var entryIDs = new List<EntryID>();
+
 				IMAPITable iTable = mapiMessage.GetRecipientsTable(0);
-				 SRowSet* rows = iTable.QueryRows (1, 0);
-				  // Gå igenom alla tags och kolla vilken som är entryID
-				 SPropValue* pVal = Mapi32.PpropFindProp(rows->aRow.lpProps, rows->aRow.cValues, Mapi32.PR.ENTRYID);
-				 EntryID entryID = new EntryID(pVal->Value.bin);
-				 Mapi32.FreeProws(rows);
+				SRowSet* rows = null;
+				try
+				{
+					rows = Mapi32.HrQueryAllRows(iTable, null, IntPtr.Zero, IntPtr.Zero, 0);
+					for (uint i = 0; i < rows->cRows; i++)
+					{
+						SRow* row = &rows->aRow + i;
+						// Gå igenom alla tags och kolla vilken som är entryID
+						SPropValue* pVal = Mapi32.PpropFindProp(row->lpProps, row->cValues, Mapi32.PR.ENTRYID);
+						if (pVal != null)
+							entryIDs.Add(new EntryID(pVal->Value.bin));
+					}
+				}
+				finally
+				{
+					if (rows != null)
+						Mapi32.FreeProws(rows);
+					Marshal.ReleaseComObject(iTable);
+				}
 
 				Session session = Session.Logon();
 				AddressBook addressBook = session.OpenAddressBook();
-				AddressEntry recipientEntry = addressBook.OpenEntry(entryID);
-				result.Add(recipientEntry.PrimaryEmailAddress);
-				result.AddRange(recipientEntry.ProximityAddresses);
+				foreach (EntryID entryID in entryIDs)
+				{
+					AddressEntry recipientEntry = addressBook.OpenEntry(entryID);
+					result.Add(recipientEntry.PrimaryEmailAddress);
+					result.AddRange(recipientEntry.ProximityAddresses);
+				}
 				return EmailAddress.OnlySMTP(result);
 			}
 		}

@@ -18,8 +18,15 @@ namespace MAPI
             
             IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(id.Length);
             System.Runtime.InteropServices.Marshal.Copy(id.Bytes, 0, ptr, id.Length);
-            IMAPIProp entry = (IMAPIProp)mapiAddressBook.OpenEntry((uint)id.Length, ptr, IntPtr.Zero, 0, out type);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
+            IMAPIProp entry;
+            try
+            {
+                entry = (IMAPIProp)mapiAddressBook.OpenEntry((uint)id.Length, ptr, IntPtr.Zero, 0, out type);
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
+            }
 
             return new AddressEntry(entry);
         }

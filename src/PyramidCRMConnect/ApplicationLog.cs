@@ -12,9 +12,11 @@ namespace PyramidCRMConnect
             if (!EventLog.SourceExists(source))
                 EventLog.CreateEventSource(source, logName);
 
-            EventLog eventLog = new EventLog(logName);
-            eventLog.Source = source;
-            eventLog.WriteEntry(message, EventLogEntryType.Information);
+            using (EventLog eventLog = new EventLog(logName))
+            {
+                eventLog.Source = source;
+                eventLog.WriteEntry(message, EventLogEntryType.Information);
+            }
         }
     }
 }

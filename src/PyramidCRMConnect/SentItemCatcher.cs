@@ -48,11 +48,11 @@ namespace PyramidCRMConnect
             {
                 if (!active) return;
 
-                active = false;
-
                 Outlook9.MailItem mailItem = (Outlook9.MailItem)item;
                 if (mailItem.Subject == subject || (string.IsNullOrEmpty(mailItem.Subject) && string.IsNullOrEmpty(subject)))
                 {
+                    active = false;
+
                     outlookAddin.CopyItemToPyramid(parentWindow, mailItem);
 
                     if (deleteAfterSubmit) mailItem.Delete();

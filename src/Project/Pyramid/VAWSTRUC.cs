@@ -28,7 +28,7 @@ namespace Pyramid
         [FieldOffset(8051)]
         public FixedSizeBuffer_256 Wci;
 
-        [FieldOffset(8071)]
+        [FieldOffset(8307)]
         public UI* uip;
 
         [UnsafeValueType]

@@ -14,7 +14,7 @@ namespace PyramidCRMConnect
 
 		public void SaveClipboard()
 		{
-			formats = Clipboard.GetDataObject().GetFormats(false);
+			formats = Clipboard.GetDataObject()?.GetFormats(false) ?? new String[0];
 			data = new Object[formats.Length];
 
 			for ( int i=0; i<formats.Length; i++ )
@@ -35,7 +35,7 @@ namespace PyramidCRMConnect
 		{
 			try
 			{
-				Clipboard.SetDataObject( dataObject, true, 0, 0 );
+				Clipboard.SetDataObject( dataObject, true, 10, 100 );
 			}
 			catch ( Exception )
 			{

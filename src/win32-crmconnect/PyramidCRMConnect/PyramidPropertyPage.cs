@@ -77,7 +77,8 @@ namespace PyramidCRMConnect
 				pyramidFolderLabel.Text = "Ingen Pyramid runtime tillgänglig. ";
 			}
 
-			this.labelToolTip = new ToolTip();
+			this.components = new System.ComponentModel.Container();
+			this.labelToolTip = new ToolTip( this.components );
 			this.labelToolTip.SetToolTip( this.pyramidFolderLabel, this.pyramidFolderLabel.Text );
 			this.labelToolTip.SetToolTip( this.assemblyLocationLabel, this.assemblyLocationLabel.Text );
 		}
@@ -307,7 +308,7 @@ namespace PyramidCRMConnect
 		protected override void OnPaintBackground( PaintEventArgs e )
 		{
 			if ( useVisualStyle )
-				tabBodyRenderer.DrawBackground(e.Graphics, this.Bounds); 
+				tabBodyRenderer.DrawBackground(e.Graphics, this.ClientRectangle); 
 			else
 				base.OnPaintBackground(e);
 		}
