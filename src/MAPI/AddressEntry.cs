@@ -22,7 +22,7 @@ namespace MAPI
 			}
 		}
 
-		public List<EmailAddress> ProximityAddresses
+		public List<EmailAddress> ProxyAddresses
 		{
 			get
 			{

@@ -6,7 +6,7 @@ namespace MAPI
 {
 
 	/// <summary>
-	/// Ett kontaktfl√§nde (kontaktperson) i outlook (OutLook-objekttyp 40).
+	/// Ett kontaktflände (kontaktperson) i outlook (OutLook-objekttyp 40).
 	/// </summary>
 
 	unsafe internal class Contact : Message

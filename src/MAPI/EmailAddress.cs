@@ -26,7 +26,7 @@ namespace MAPI
 
 		public override string ToString()
 		{
-			return Type.ToString() + ":" + Address;
+			return Type + ":" + Address;
 		}
 
 		public static List<EmailAddress> OnlySMTP(List<EmailAddress> addresses)

@@ -95,7 +95,7 @@ namespace MAPI
         void CollapseRow();
         void WaitForCompletion();
         void GetCollapsedState();
-        void SetCollpasedState();
+        void SetCollapsedState();
     }
 
     [Guid("0000000B-0000-0000-C000-000000000046")]

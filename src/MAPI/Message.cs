@@ -42,7 +42,7 @@ namespace MAPI
 				Session session = Session.Logon();
 				AddressBook addressBook = session.OpenAddressBook();
 				AddressEntry senderEntry = addressBook.OpenEntry(SenderEntryID);
-				result.AddRange(EmailAddress.OnlySMTP(senderEntry.ProximityAddresses));
+				result.AddRange(EmailAddress.OnlySMTP(senderEntry.ProxyAddresses));
 				return result;
 
 			}
@@ -91,7 +91,7 @@ namespace MAPI
 				{
 					AddressEntry recipientEntry = addressBook.OpenEntry(entryID);
 					result.Add(recipientEntry.PrimaryEmailAddress);
-					result.AddRange(recipientEntry.ProximityAddresses);
+					result.AddRange(recipientEntry.ProxyAddresses);
 				}
 				return EmailAddress.OnlySMTP(result);
 			}
