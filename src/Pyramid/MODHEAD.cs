@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 namespace Pyramid
@@ -23,15 +22,8 @@ namespace Pyramid
         [FieldOffset(16)]
         public VSTStruct* vstp;
 
-        [UnsafeValueType]
-        [StructLayout(LayoutKind.Sequential, Size = 176)]
-        public struct FixedSizeBuffer_176
-        {
-            public uint FixedElementField;
-        }
-
         [FieldOffset(72)]
-        public FixedSizeBuffer_176 W_w;
+        public fixed uint W_w[WMAXDIM];
 
         [FieldOffset(248)]
         public short* Wcc_alloc;

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 namespace Pyramid
@@ -17,46 +16,18 @@ namespace Pyramid
         public System.IntPtr MainhWnd;
 
         [FieldOffset(1203)]
-        public FixedSizeBuffer_255 szCwd;
+        public fixed byte szCwd[255];
 
         [FieldOffset(7743)]
-        public FixedSizeBuffer_176 W_w;
+        public fixed uint W_w[WMAXDIM];
 
         [FieldOffset(7919)]
-        public FixedSizeBuffer_132 Wcc;
+        public fixed short Wcc[WCC_DIM];
 
         [FieldOffset(8051)]
-        public FixedSizeBuffer_256 Wci;
+        public fixed int Wci[WCI_DIM];
 
         [FieldOffset(8307)]
         public UI* uip;
-
-        [UnsafeValueType]
-        [StructLayout(LayoutKind.Sequential, Size = 176)]
-        public struct FixedSizeBuffer_176
-        {
-            public uint FixedElementField;
-        }
-
-        [UnsafeValueType]
-        [StructLayout(LayoutKind.Sequential, Size = 132)]
-        public struct FixedSizeBuffer_132
-        {
-            public short FixedElementField;
-        }
-
-        [UnsafeValueType]
-        [StructLayout(LayoutKind.Sequential, Size = 256)]
-        public struct FixedSizeBuffer_256
-        {
-            public int FixedElementField;
-        }
-
-        [StructLayout(LayoutKind.Sequential, Size = 255)]
-        [UnsafeValueType]
-        public struct FixedSizeBuffer_255
-        {
-            public byte FixedElementField;
-        }
     }
 }
