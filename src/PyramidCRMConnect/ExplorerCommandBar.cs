@@ -35,7 +35,7 @@ namespace PyramidCRMConnect
 			AddButton(controls, Text("Logga ut", "Log out"), LogoutHandler);
 			AddButton(controls, Text("Kopiera till Pyramid", "Copy to Pyramid"), CopyToPyramidHandler);
 			AddButton(controls, Text("Ny aktivitet", "New activity"), NewActivityHandler);
-			AddButton(controls, Text("Kalender", "Calendar"), CalenderHandler);
+			AddButton(controls, Text("Kalender", "Calendar"), CalendarHandler);
 			AddButton(controls, Text("Sök kontakt", "Search contact"), SearchContactHandler);
 			AddButton(controls, Text("Kontaktcentral", "Contact central"), ContactCentralHandler);
 			AddButton(controls, Text("Personalcentral", "Staff central"), StaffCentralHandler);
@@ -125,7 +125,7 @@ namespace PyramidCRMConnect
 			}
 		}
 
-		void CalenderHandler(CommandBarButton button, ref bool cancelDefault)
+		void CalendarHandler(CommandBarButton button, ref bool cancelDefault)
 		{
 			try
 			{
@@ -266,10 +266,7 @@ namespace PyramidCRMConnect
 				if (addresses.Count == 0)
 					outlookAddin.Krut.SMS(WindowHandle);
 				else
-				{
-					EmailAddress a = addresses[0];
-					outlookAddin.Krut.SMS(WindowHandle, a.Address);
-				}
+					outlookAddin.Krut.SMS(WindowHandle, addresses[0].Address);
 			}
 			catch (System.Exception ex)
 			{
@@ -295,10 +292,10 @@ namespace PyramidCRMConnect
 					{
 						Message message = new Message(mail.MAPIOBJECT);
 						List<EmailAddress> addresses;
-						MAPIFolder inbox = (MAPIFolder)mail.Parent;
-						MAPIFolder sentItems = inbox.Application.Session.GetDefaultFolder(OlDefaultFolders.olFolderSentMail);
+						MAPIFolder folder = (MAPIFolder)mail.Parent;
+						MAPIFolder sentItems = folder.Application.Session.GetDefaultFolder(OlDefaultFolders.olFolderSentMail);
 
-						if (inbox.EntryID != sentItems.EntryID)
+						if (folder.EntryID != sentItems.EntryID)
 							addresses = message.SenderSMTPEmailAddresses;
 						else
 							addresses = message.RecipientSMTPEmailAddresses;

@@ -263,9 +263,9 @@ namespace PyramidCRMConnect
 
 		private bool IsSentMail(Outlook9.MailItem mail)
 		{
-			Outlook9.MAPIFolder inbox = (Outlook9.MAPIFolder)mail.Parent;
+			Outlook9.MAPIFolder folder = (Outlook9.MAPIFolder)mail.Parent;
 			Outlook9.MAPIFolder sentItems = mail.Session.GetDefaultFolder(Outlook9.OlDefaultFolders.olFolderSentMail);
-			return inbox.EntryID == sentItems.EntryID;
+			return folder.EntryID == sentItems.EntryID;
 		}
 
 		internal List<EmailAddress> GetEmailAddresses(object selectedItem)
