@@ -290,10 +290,10 @@ namespace PyramidCRMConnect
 
 		private void FillLine( Graphics graphics, Label label )
 		{
-			int width = label.Location.X + label.Width + 5;
-			int hight = label.Location.Y + label.Height / 2 - 2;
+			int x = label.Location.X + label.Width + 5;
+			int y = label.Location.Y + label.Height / 2 - 2;
 
-			graphics.DrawLine(System.Drawing.Pens.Gray, width, hight, this.Width - 10, hight );
+			graphics.DrawLine(System.Drawing.Pens.Gray, x, y, this.Width - 10, y );
 		}
 
 		protected override void OnPaint( PaintEventArgs e )
