@@ -52,12 +52,12 @@ namespace MAPI
             }
             
             SPropValue val = (SPropValue)System.Runtime.InteropServices.Marshal.PtrToStructure(value, typeof(SPropValue));
-            int num = (int)val.Value.MVszA.cValues;
+            int count = (int)val.Value.MVszA.cValues;
 
             IntPtr ptr = val.Value.MVszA.lppszA;
             System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
                 list.Add(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(System.Runtime.InteropServices.Marshal.ReadIntPtr(ptr, i*4)));
             
             Mapi32.MAPIFreeBuffer(value);
